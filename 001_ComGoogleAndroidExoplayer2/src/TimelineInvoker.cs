@@ -1,6 +1,5 @@
 using System;
 using Android.Runtime;
-using Com.Google.Android.Exoplayer2.Util;
 
 namespace Com.Google.Android.Exoplayer2
 {
