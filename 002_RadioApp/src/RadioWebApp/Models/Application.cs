@@ -9,7 +9,7 @@ namespace RadioWebApp.Models
     /// <summary>
     /// Filled from the service JSON, then stored as one local row.
     /// </summary>
-    [Preserve(AllMembers = true)]
+    [RadioApp.Forms.Portable.Preserve(AllMembers = true)]
     public class Application
     {
 

@@ -10,7 +10,7 @@ namespace RadioWebApp.Models
     /// <summary>
     /// Preserve keeps every member through the linker, so JSON and SQLite can reach them.
     /// </summary>
-    [Preserve(AllMembers = true)]
+    [RadioApp.Forms.Portable.Preserve(AllMembers = true)]
     public class FeedSource
     {
         public FeedSource()

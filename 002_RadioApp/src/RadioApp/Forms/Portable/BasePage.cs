@@ -10,6 +10,8 @@ namespace RadioApp.Forms.Portable
 	public class BasePage : ContentPage
 	{
 
+        protected static IGenericService GenericService => RadioApp.GenericService;
+
         public AppInfo CurrentAppInfo
         {
             get { return ((RadioApp)Application.Current).AppInfo; }

@@ -40,7 +40,7 @@ namespace RadioApp.Forms.Portable
                 if (tapped)
                 {
                     var value = e.NewValue;
-                    RadioApp.MediaPlayer.Rewind(value);
+                    RadioApp.MediaPlayer.Seek(value);
                     tapped = false;
                 }
             };
@@ -210,7 +210,7 @@ namespace RadioApp.Forms.Portable
                 // Converts bytes to MB with 1048576 = 1024*1024, e.g. 5242880 bytes gives 5.0.
                 m_currentItem.FileSize = (float)args.TotalBytes / 1048576;
                 m_currentItem.DownloadedUrlPath = args.Filename;
-                // ShowProgress(false) resets status to None, so Downloaded must be set after this
+                // ShowProgress(false) resets status to Null, so Downloaded must be set after this
                 // call.
                 this.ShowProgress(false);
                 m_currentItem.DownloadProgressString = null;
@@ -248,7 +248,7 @@ namespace RadioApp.Forms.Portable
         }
 
         /// <summary>
-        /// One button cycles by status. None or Failed starts a download, Downloading asks to
+        /// One button cycles by status. Null or Failed starts a download, Downloading asks to
         /// cancel, Downloaded asks to delete, and any other status does nothing.
         /// </summary>
         async Task downloadClick(object sender, EventArgs e)
@@ -258,7 +258,7 @@ namespace RadioApp.Forms.Portable
 
             if (m_currentItem != null)
             {
-                if (m_currentItem.DownloadStatus == DownloadStatusEnum.None || m_currentItem.DownloadStatus == DownloadStatusEnum.DownloadFailed)
+                if (m_currentItem.DownloadStatus == DownloadStatusEnum.Null || m_currentItem.DownloadStatus == DownloadStatusEnum.DownloadFailed)
                 {
                     //start download
                     await m_currentItem.RemoveDownloadInfo();
@@ -320,7 +320,7 @@ namespace RadioApp.Forms.Portable
         }
 
         /// <summary>
-        /// By default this also writes DownloadStatus (Downloading or None). Callers that want
+        /// By default this also writes DownloadStatus (Downloading or Null). Callers that want
         /// another status must set it afterwards or pass false.
         /// </summary>
         public void ShowProgress(bool enable, bool updateDownloadStatus = true, string updateText = null)
@@ -330,7 +330,7 @@ namespace RadioApp.Forms.Portable
             this.lblProgress.IsVisible = enable;
 
             if (updateDownloadStatus && m_currentItem != null)
-                m_currentItem.DownloadStatus = enable ? DownloadStatusEnum.Downloading : DownloadStatusEnum.None;
+                m_currentItem.DownloadStatus = enable ? DownloadStatusEnum.Downloading : DownloadStatusEnum.Null;
 
             // A null updateText leaves the label's current text unchanged.
             if (updateText != null)

@@ -3,7 +3,7 @@ using Xamarin.Forms.Xaml;
 
 namespace RadioApp.Forms.Portable
 {
-	public partial class RowCellView : Cell
+	public partial class RowCellView : ViewCell
     {
         /// <summary>
         /// All layout lives in the XAML that InitializeComponent loads.

@@ -1,7 +1,6 @@
 using System;
 using RadioApp.Forms.Portable.Pages;
 using Xamarin.Forms;
-using ImageCircle.Forms.Plugin.Abstractions;
 using System.Text;
 using Plugin.InAppBilling.Abstractions;
 

@@ -1,6 +1,5 @@
 using RadioApp.Forms.Portable.Pages;
 using Xamarin.Forms;
-using ImageCircle.Forms.Plugin.Abstractions;
 using Plugin.InAppBilling.Abstractions;
 
 
