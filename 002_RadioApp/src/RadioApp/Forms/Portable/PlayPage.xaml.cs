@@ -43,7 +43,7 @@ namespace RadioApp.Forms.Portable
             // and position 0.
             MessagingCenter.Subscribe<SharedInterface.Portable.IMediaPlayer>(this, AppMessages.MESSAGE_PLAYER_STARTED, (sender) =>
             {
-                mediaPlayer.ShowProgress(false);
+                mediaPlayer.ShowProgress(false, false);
                 current_media?.StarTimer();
                 if (current_media.IsLive != true)
                 {
@@ -68,7 +68,7 @@ namespace RadioApp.Forms.Portable
             // Also one-shot; errorShown additionally prevents a second alert.
             MessagingCenter.Subscribe<SharedInterface.Portable.IMediaPlayer>(this, AppMessages.MESSAGE_PLAYER_FAILED, (sender) =>
             {
-                mediaPlayer.ShowProgress(false);
+                mediaPlayer.ShowProgress(false, false);
                 if (!errorShown)
                 {
                     DisplayAlert("Error", "Error occured when trying to play media. Please try again latter.", "OK");
