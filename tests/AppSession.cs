@@ -70,12 +70,14 @@ namespace RadioApp.Tests
 
 		public string WaitFor (string text, double seconds = 20) => Phone.WaitFor (text, seconds);
 
-		public void WaitForLog (string text, double seconds = 20)
+		public void WaitForLog (string text, double seconds = 20) => WaitUntil (() => Log.Contains (text), "\"" + text + "\" printed", seconds);
+
+		public void WaitUntil (Func<bool> condition, string what, double seconds = 20)
 		{
 			var end = DateTime.UtcNow.AddSeconds (seconds);
-			while (!Log.Contains (text)) {
+			while (!condition ()) {
 				if (DateTime.UtcNow > end)
-					throw new TimeoutException ("\"" + text + "\" was not printed; the log:\n" + Log);
+					throw new TimeoutException (what + " did not happen; the screen:\n" + Phone.Screen () + "\nthe log:\n" + Log);
 				Thread.Sleep (100);
 			}
 		}
