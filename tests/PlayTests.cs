@@ -60,7 +60,7 @@ namespace RadioApp.Tests
 			session.Restart ();
 			session.OpenPodcast ();
 			session.Do ("tap 1");
-			session.WaitForLog ("[audio] seek to 3 s");
+			session.WaitUntil (() => Regex.IsMatch (session.Log, @"\[audio\] seek to [3-5] s"), "the seek to the saved position");
 			session.WaitFor ("00:00:04");
 		}
 

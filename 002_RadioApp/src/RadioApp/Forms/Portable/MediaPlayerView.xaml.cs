@@ -311,6 +311,8 @@ namespace RadioApp.Forms.Portable
                         var yes = await parent.DisplayAlert("Delete?", "Are you sure you want to delete downloaded media " + m_currentItem.Title, "Yes", "No");
                         if (yes)
                         {
+                            // The downloader was released when the download finished; the file is deleted through it.
+                            m_currentItem.Downloader = DependencyService.Get<IFileDownloader>();
                             this.ShowProgress(false);
                             await m_currentItem.RemoveDownloadInfo();
                         }
