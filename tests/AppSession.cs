@@ -82,6 +82,15 @@ namespace RadioApp.Tests
 			}
 		}
 
+		/// <summary>The player's position on the screen (its slider), in seconds; -1 when none shows.</summary>
+		public int Position (string screen = null)
+		{
+			var match = System.Text.RegularExpressions.Regex.Match (screen ?? Phone.Screen (), @"\[slider (\d+) of");
+			return match.Success ? int.Parse (match.Groups [1].Value) : -1;
+		}
+
+		public void WaitForPosition (int seconds) => WaitUntil (() => Position () >= seconds, "playing to " + seconds + " s");
+
 		/// <summary>Waits for the Home tab with the feeds, and opens the podcast's episodes.</summary>
 		public string OpenPodcast ()
 		{

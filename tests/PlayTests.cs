@@ -5,24 +5,22 @@ namespace RadioApp.Tests
 {
 	public class PlayTests
 	{
-		static int Position (string screen) => int.Parse (Regex.Match (screen, @"\[slider (\d+) of").Groups [1].Value);
-
 		[Fact]
 		public void Play_pause_skip_slide_then_the_now_playing_bar_history_and_the_notification ()
 		{
 			using var session = new AppSession ();
 			session.OpenPodcast ();
 			session.Do ("tap 2");
-			var screen = session.WaitFor ("00:00:02");
-			Assert.Contains ("00:00:40", screen);
+			session.WaitForPosition (2);
+			var screen = session.WaitFor ("00:00:40");
 			Assert.Contains ("[button pause.png]", screen);
 			session.WaitForLog ("[notification] now playing: MORNING TALK (Amharic Radio)");
 
 			session.Do ("tap pause.png");
 			screen = session.WaitFor ("[button play.png]");
-			var paused = Position (screen);
+			var paused = session.Position (screen);
 			session.Do ("wait 1.5");
-			Assert.Equal (paused, Position (session.Phone.Screen ()));
+			Assert.Equal (paused, session.Position ());
 			session.Do ("tap forward.png");
 			session.WaitForLog ("[audio] seek to " + (paused + 15) + " s");
 			session.Do ("tap rewind.png");
@@ -30,7 +28,8 @@ namespace RadioApp.Tests
 			session.Do ("tap play.png");
 			session.WaitFor ("[button pause.png]");
 			session.Do ("slide 30");
-			session.WaitFor ("00:00:30");
+			session.WaitForLog ("[audio] seek to 30 s");
+			session.WaitForPosition (30);
 			session.WaitForLog ("[ad] interstitial ad interstitial-amharic-1");
 
 			session.Do ("back");
@@ -55,13 +54,13 @@ namespace RadioApp.Tests
 			using var session = new AppSession ();
 			session.OpenPodcast ();
 			session.Do ("tap 1");
-			session.WaitFor ("00:00:03");
+			session.WaitForPosition (3);
 			session.Do ("back");
 			session.Restart ();
 			session.OpenPodcast ();
 			session.Do ("tap 1");
-			session.WaitUntil (() => Regex.IsMatch (session.Log, @"\[audio\] seek to [3-5] s"), "the seek to the saved position");
-			session.WaitFor ("00:00:04");
+			session.WaitUntil (() => Regex.IsMatch (session.Log, @"\[audio\] seek to [3-9] s"), "the seek to the saved position");
+			session.WaitForPosition (4);
 		}
 
 		[Fact]

@@ -55,7 +55,7 @@ namespace RadioApp.Tests
 			session.Do ("tap 1");
 			session.OpenPodcast ();
 			session.Do ("tap 1");
-			session.WaitFor ("00:00:06");
+			session.WaitForPosition (6);
 			Assert.DoesNotContain ("[ad]", session.Log);
 		}
 
