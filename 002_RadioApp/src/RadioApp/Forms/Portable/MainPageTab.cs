@@ -1,4 +1,3 @@
-using System.Linq;
 using Xamarin.Forms;
 
 namespace RadioApp.Forms.Portable
@@ -18,7 +17,7 @@ namespace RadioApp.Forms.Portable
 			Title = item.Title;
 			var search = new SearchBar ();
 			search.TextChanged += list.SearchTextChanged;
-			list.SetSortedItems (item.Children.OrderByDescending (i => i.DatePublished).ToList ());
+			list.SetSortedItems (item.Children);
 			list.ItemSelected += async (sender, e) => {
 				if (e.SelectedItem is MediaItem selected) {
 					list.SelectedItem = null;

@@ -27,10 +27,14 @@ namespace RadioApp.Forms.Portable
 			Link ();
 		}
 
+		/// <summary>
+		/// Gives each item its children, newest first.
+		/// </summary>
 		void Link ()
 		{
+			var children = m_items.ToLookup (i => i.ParentID);
 			foreach (var item in m_items)
-				item.Children = m_items.Where (i => i.ParentID == item.ID).ToList ();
+				item.Children = children [item.ID].OrderByDescending (i => i.DatePublished).ToList ();
 		}
 
 		/// <summary>
