@@ -45,17 +45,25 @@ namespace RadioApp.Forms.Portable
 			return BitConverter.ToInt32 (hash, 0) & int.MaxValue;
 		}
 
+		/// <summary>
+		/// The item that stands for the feed itself, with an ID from the kind and the feed's ID.
+		/// </summary>
+		protected MediaItem FeedItem (string kind)
+		{
+			return new MediaItem {
+				ID = StableId (kind + Feed.ID),
+				Title = Feed.Name,
+				ImageUrl = Feed.ImageUrl,
+				ParentID = Feed.ParentMediaItem,
+				FeedID = Feed.ID,
+			};
+		}
+
 		class RssFeedSourceHandler : BaseFeedSourceHandler
 		{
 			public override async Task<List<MediaItem>> LoadMediaItems ()
 			{
-				var root = new MediaItem {
-					ID = StableId ("feed:" + Feed.ID),
-					Title = Feed.Name,
-					ImageUrl = Feed.ImageUrl,
-					ParentID = Feed.ParentMediaItem,
-					FeedID = Feed.ID,
-				};
+				var root = FeedItem ("feed:");
 				var items = await RadioApp.GenericService.ParseRSS (new Uri (Feed.Value), root, Feed);
 				return new [] { root }.Concat (items).ToList ();
 			}
@@ -65,15 +73,9 @@ namespace RadioApp.Forms.Portable
 		{
 			public override Task<List<MediaItem>> LoadMediaItems ()
 			{
-				var live = new MediaItem {
-					ID = StableId ("live:" + Feed.ID),
-					Title = Feed.Name,
-					ImageUrl = Feed.ImageUrl,
-					Url = Feed.Value,
-					ParentID = Feed.ParentMediaItem,
-					FeedID = Feed.ID,
-					IsLive = true,
-				};
+				var live = FeedItem ("live:");
+				live.Url = Feed.Value;
+				live.IsLive = true;
 				return Task.FromResult (new List<MediaItem> { live });
 			}
 		}
