@@ -1,4 +1,6 @@
 using System.Text.RegularExpressions;
+using Phone;
+using RadioApp.Forms.Host;
 using Xunit;
 
 namespace RadioApp.Tests
@@ -46,6 +48,18 @@ namespace RadioApp.Tests
 			session.Do ("notification");
 			screen = session.WaitFor ("== MORNING TALK ==");
 			Assert.Contains ("[button pause.png]", screen);
+		}
+
+		[Fact]
+		public void The_notification_after_the_app_was_closed_opens_the_player_with_nothing_to_play ()
+		{
+			using var session = new AppSession (start: () => {
+				PhoneHead.Start ().Dispose ();
+				return Handset.Start (DeviceServices.NotificationTapped);
+			});
+			session.WaitFor ("[BannerAdControl]");
+			session.Do ("wait 1");
+			Assert.DoesNotContain ("[crash]", session.Log);
 		}
 
 		[Fact]

@@ -37,7 +37,7 @@ namespace RadioApp.Forms.Portable
 				{
 					await Navigation.PushAsync(new MainPageTab(selected));
 				}
-				else if (selected.Children.Count() > 0)
+				else if (selected.Children?.Count() > 0)
 				{
 					await Navigation.PushAsync(new MainPageTab(selected));
 				}

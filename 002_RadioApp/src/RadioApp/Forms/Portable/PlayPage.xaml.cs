@@ -112,7 +112,7 @@ namespace RadioApp.Forms.Portable
                 }
                 // A pending download without a downloader or tracker cannot continue, so its
                 // status is reset to Null.
-                if (itemToPlayProp.DownloadStatus != DownloadStatusEnum.Downloaded)
+                if (itemToPlayProp != null && itemToPlayProp.DownloadStatus != DownloadStatusEnum.Downloaded)
 				{
 					if (itemToPlayProp.Downloader == null || itemToPlayProp.DownloadProgressTracker == null)
 					{
