@@ -245,6 +245,7 @@ namespace RadioApp.Forms.Portable
                 {
                     using (HttpClient client = new HttpClient())
                     {
+                        client.Timeout = Timeout.InfiniteTimeSpan;
 
                         client.DefaultRequestHeaders.Accept.Clear();
                         client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));

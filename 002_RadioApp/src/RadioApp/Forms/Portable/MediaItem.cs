@@ -103,7 +103,7 @@ namespace RadioApp.Forms.Portable
 					if (this.DownloadStatus == DownloadStatusEnum.Downloaded)
                         return "cancel.png";
 					if (this.DownloadStatus == DownloadStatusEnum.DownloadFailed)
-						return "donwnload.png";
+						return "download.png";
 				}
 				return "";
 			}
@@ -588,7 +588,7 @@ namespace RadioApp.Forms.Portable
 
         /// <summary>
         /// A parent shows its count of unplayed leaves, capped at "99+". With none unplayed it
-        /// shows the done marker when IsLive has a value and IsNew is false, otherwise ChildCount
+        /// shows the done marker when IsLive has a value and IsNew is not true, otherwise ChildCount
         /// if non-zero. A leaf shows the marker once played and "1" before.
         /// </summary>
         public string BadgeText
@@ -600,7 +600,7 @@ namespace RadioApp.Forms.Portable
                     // Only leaves are counted; a child that has children of its own never counts
                     // as unplayed.
                     int sub = this.Children.Count(mn => mn.Children.Count == 0 && !mn.LastPlayTime.HasValue);
-                    if (sub == 0 && this.IsLive != null && !this.IsNew.Value)
+                    if (sub == 0 && this.IsLive != null && this.IsNew != true)
                     {
                         byte[] doneBytes = new byte[] { 0xE2, 0x9C, 0x93 };
                         return Encoding.UTF8.GetString(doneBytes, 0, doneBytes.Length);

@@ -184,7 +184,7 @@ namespace RadioApp.Forms.Portable
                 RadioApp.GenericService.ReportException(args.Error, false);
                 await m_currentItem.RemoveDownloadInfo();
                 m_currentItem.DownloadStatus = DownloadStatusEnum.DownloadFailed;
-                this.ShowProgress(false);
+                this.ShowProgress(false, false);
 
                 var parent = this.ParentPage(this) as Page;
                 if (parent != null) {
