@@ -3,7 +3,9 @@ using System.IO;
 using System.Threading;
 using Phone;
 using Plugin.InAppBilling;
+using RadioApp.Forms.Portable;
 using RadioApp.Forms.Host;
+using Xamarin.Forms;
 using Xunit;
 
 [assembly: CollectionBehavior (DisableTestParallelization = true)]
@@ -54,14 +56,30 @@ namespace RadioApp.Tests
 			Phone = start ();
 		}
 
-		/// <summary>Starts the app anew on the same storage, as after the phone closed it.</summary>
+		/// <summary>
+		/// Starts the app anew on the same storage, as after the phone closed it. With the server,
+		/// waits until the feeds are loaded, as the Home tab is built anew then.
+		/// </summary>
 		public void Restart (bool server = true, bool connected = true)
 		{
 			if (!server) {
 				Server?.Dispose ();
 				Server = null;
 			}
+			AppInfo before = null;
+			var loaded = false;
+			Phone.OnMainThread (() => {
+				before = Forms.Portable.RadioApp.CurrentAppInfo;
+				MessagingCenter.Subscribe<AppInfo> (this, AppMessages.MESSAGE_MEDIA_ITEM_UPDATE_COMPLETED, sender => loaded |= sender != before);
+				return true;
+			});
 			Start ("Android", connected);
+			if (server && connected)
+				WaitUntil (() => Volatile.Read (ref loaded), "loading the feeds");
+			Phone.OnMainThread (() => {
+				MessagingCenter.Unsubscribe<AppInfo> (this, AppMessages.MESSAGE_MEDIA_ITEM_UPDATE_COMPLETED);
+				return true;
+			});
 		}
 
 		public string Log => log.ToString ();
