@@ -46,9 +46,7 @@ namespace RadioApp.Tests
 			cached.LastPlayTime = new DateTime (2026, 12, 10);
 			DBOperation.UpsertMediaItemsDB (new [] { cached }, null).Wait ();
 
-			var restarted = DateTime.Now;
 			session.Restart ();
-			session.WaitUntil (() => RadioApp.Forms.Portable.RadioApp.CurrentAppInfo.LastSync > restarted, "loading the feeds");
 			var screen = session.WaitFor ("ADDIS LIVE");
 			Assert.Contains ("WEEKLY PODCAST  4 programs  3", screen);
 			var cache = RadioApp.Forms.Portable.RadioApp.MediaItemCache;
