@@ -18,7 +18,7 @@ namespace RadioApp.Tests
 			Assert.DoesNotContain ("OLD ARCHIVE", screen);
 
 			var info = session.Phone.OnMainThread (() => Forms.Portable.RadioApp.CurrentAppInfo);
-			Assert.Equal ("interstitial-amharic-1", info.InterstialAdUnitId);
+			Assert.Equal ("interstitial-amharic-1", info.InterstitialAdUnitId);
 			Assert.Equal ("banner-amharic-1", info.BannerAdUnitId);
 			Assert.Equal ("UA-0000-1", info.GATrackingId);
 			Assert.Equal ("481516", info.NotificationSenderIdAndroid);
@@ -42,7 +42,7 @@ namespace RadioApp.Tests
 			session.Do ("ok");
 			screen = session.WaitFor ("ADDIS LIVE");
 			Assert.Contains ("WEEKLY PODCAST  4 programs", screen);
-			Assert.Equal ("interstitial-amharic-1", session.Phone.OnMainThread (() => Forms.Portable.RadioApp.CurrentAppInfo.InterstialAdUnitId));
+			Assert.Equal ("interstitial-amharic-1", session.Phone.OnMainThread (() => Forms.Portable.RadioApp.CurrentAppInfo.InterstitialAdUnitId));
 		}
 
 		[Fact]

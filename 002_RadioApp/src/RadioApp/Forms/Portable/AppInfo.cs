@@ -51,7 +51,7 @@ namespace RadioApp.Forms.Portable
 
         public string BannerAdUnitId { get; set; }
 
-        public string InterstialAdUnitId { get; set; }
+        public string InterstitialAdUnitId { get; set; }
 
         public string NativeAdUnit { get; set; }
 
@@ -264,9 +264,9 @@ namespace RadioApp.Forms.Portable
 
                         if (!webResponse.IsSuccessStatusCode)
                         {
-                            var errrMessage = "Invalid Response " + webResponse.StatusCode;
-                            RadioApp.GenericService.ReportException(string.Format("Server Error. Mesage {0}", errrMessage));
-                            MessagingCenter.Send<AppInfo, string>(this, AppMessages.MESSAGE_APP_WEB_ERROR, errrMessage);
+                            var errorMessage = "Invalid Response " + webResponse.StatusCode;
+                            RadioApp.GenericService.ReportException(string.Format("Server Error. Mesage {0}", errorMessage));
+                            MessagingCenter.Send<AppInfo, string>(this, AppMessages.MESSAGE_APP_WEB_ERROR, errorMessage);
                         }
 
                         return webResponse;
@@ -279,9 +279,9 @@ namespace RadioApp.Forms.Portable
                     // cancellation is rethrown without the message.
                     if (ex.CancellationToken == cts.Token)
                     {
-                        var errrMessage = "Timeout error";
-                        RadioApp.GenericService.ReportException(string.Format("Server Error. Mesage {0}", errrMessage));
-                        MessagingCenter.Send<AppInfo, string>(this, AppMessages.MESSAGE_APP_WEB_ERROR, errrMessage);
+                        var errorMessage = "Timeout error";
+                        RadioApp.GenericService.ReportException(string.Format("Server Error. Mesage {0}", errorMessage));
+                        MessagingCenter.Send<AppInfo, string>(this, AppMessages.MESSAGE_APP_WEB_ERROR, errorMessage);
                     }
 
                     throw;
@@ -291,7 +291,7 @@ namespace RadioApp.Forms.Portable
         private void UpdateInfo(RadioWebApp.Models.Application app)
         {
             this.BannerAdUnitId = app.BannerAdID;
-            this.InterstialAdUnitId = app.FullScreenAdId;
+            this.InterstitialAdUnitId = app.FullScreenAdId;
             this.GATrackingId = app.TrackerId;
             this.FeedSources = app.FeedSources;
             this.Description = app.Description;

@@ -9,7 +9,7 @@ namespace RadioApp.Forms.Portable
 	/// </summary>
 	public interface IFileDownloader
 	{
-		Task<string> CreateDownloadTask (string urlToDownload, string fileId, IProgress<DownloadBytesProgress> progessReporter);
+		Task<string> CreateDownloadTask (string urlToDownload, string fileId, IProgress<DownloadBytesProgress> progressReporter);
 		bool FileExists(string fileName);
 		void SaveToFile (string content, string file_name);
 		string ReadFromFile (string file_name);

@@ -12,9 +12,9 @@ namespace RadioApp.Forms.Portable
 	/// </summary>
 	public interface IGenericService
 	{
-		void ShowInterstialAd();
+		void ShowInterstitialAd();
 		void OpenRatingPage ();
-		void ReportPageLoadGA(string pagenName);
+		void ReportPageLoadGA(string pageName);
 		void InitializeGA();
 		/// <summary>
 		/// Both overloads treat a report as non-fatal unless fatal is passed as true.

@@ -254,7 +254,7 @@ namespace RadioApp.Forms.Portable
 
         [Ignore]
         [JsonIgnore]
-        private bool IsStoped { get { return m_stop; } }
+        private bool IsStopped { get { return m_stop; } }
 
 		/// <summary>
 		/// With no downloader attached no file is deleted, but every path and reference is still
@@ -317,10 +317,10 @@ namespace RadioApp.Forms.Portable
 
                 // Detects the not-playing to playing transition, so now-playing info is refreshed
                 // once per start rather than on every tick.
-                bool startedPlaybak = !playing && isPlaying;
+                bool startedPlayback = !playing && isPlaying;
                 playing = isPlaying;
 
-                if (startedPlaybak)
+                if (startedPlayback)
                 {
                     mediaPlayer.UpdateNowPlaying();
                 }
@@ -356,7 +356,7 @@ namespace RadioApp.Forms.Portable
                         if (totalTime.Subtract(currentTime).TotalSeconds <= 5)
                         {
                             m_endAdShown = true;
-                            RadioApp.GenericService.ShowInterstialAd();
+                            RadioApp.GenericService.ShowInterstitialAd();
                         }
                     }
                     MessagingCenter.Send(this, AppMessages.MESSAGE_PLAYER_PROGRESS_UPDATED);
@@ -364,14 +364,14 @@ namespace RadioApp.Forms.Portable
 
 
             }
-            return !IsStoped;
+            return !IsStopped;
         }
 
         /// <summary>
         /// Each call starts a separate 1 s timer, so calling it twice doubles the ticks. All of
         /// them end on the first tick after Stop.
         /// </summary>
-        public void StarTimer()
+        public void StartTimer()
         {
             Device.StartTimer(TimeSpan.FromMilliseconds(1000), () =>
             {

@@ -33,7 +33,7 @@ namespace RadioApp.Forms.Portable
 		/// and whose Filename is the local file; or the error, or the cancellation. Gives the local
 		/// path, or null when the download did not finish.
 		/// </summary>
-		public async Task<string> CreateDownloadTask (string urlToDownload, string fileId, IProgress<DownloadBytesProgress> progessReporter)
+		public async Task<string> CreateDownloadTask (string urlToDownload, string fileId, IProgress<DownloadBytesProgress> progressReporter)
 		{
 			var cancel = m_cancel = new CancellationTokenSource ();
 			var path = Path.Combine (Folder, fileId + Path.GetExtension (new Uri (urlToDownload).AbsolutePath));
@@ -52,15 +52,15 @@ namespace RadioApp.Forms.Portable
 							await output.WriteAsync (buffer, 0, read, cancel.Token).ConfigureAwait (false);
 							received += read;
 							if (received < total)
-								progessReporter.Report (new DownloadBytesProgress (path, received, total));
+								progressReporter.Report (new DownloadBytesProgress (path, received, total));
 						}
 					}
 				}
-				progessReporter.Report (new DownloadBytesProgress (path, received, received));
+				progressReporter.Report (new DownloadBytesProgress (path, received, received));
 				return path;
 			} catch (Exception ex) {
 				File.Delete (path);
-				progessReporter.Report (cancel.IsCancellationRequested ? new DownloadBytesProgress (true) : new DownloadBytesProgress (ex));
+				progressReporter.Report (cancel.IsCancellationRequested ? new DownloadBytesProgress (true) : new DownloadBytesProgress (ex));
 				return null;
 			}
 		}

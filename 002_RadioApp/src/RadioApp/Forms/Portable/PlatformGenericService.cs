@@ -23,16 +23,16 @@ namespace RadioApp.Forms.Portable
 		SQLiteAsyncConnection m_connection;
 		string m_connectionPath;
 
-		public void ShowInterstialAd ()
+		public void ShowInterstitialAd ()
 		{
 			var info = RadioApp.CurrentAppInfo;
 			if (info.CurrentShoppingModel.ShowAds)
-				DeviceServices.ShowAd ("interstitial", info.InterstialAdUnitId);
+				DeviceServices.ShowAd ("interstitial", info.InterstitialAdUnitId);
 		}
 
 		public void OpenRatingPage () => DeviceServices.OpenStorePage (AppInfo.PackageName);
 
-		public void ReportPageLoadGA (string pagenName) => DeviceServices.TrackPage (RadioApp.CurrentAppInfo?.GATrackingId, pagenName);
+		public void ReportPageLoadGA (string pageName) => DeviceServices.TrackPage (RadioApp.CurrentAppInfo?.GATrackingId, pageName);
 
 		public void InitializeGA () => DeviceServices.TrackPage (RadioApp.CurrentAppInfo?.GATrackingId, "start");
 

@@ -44,7 +44,7 @@ namespace RadioApp.Forms.Portable
             MessagingCenter.Subscribe<SharedInterface.Portable.IMediaPlayer>(this, AppMessages.MESSAGE_PLAYER_STARTED, (sender) =>
             {
                 mediaPlayer.ShowProgress(false, false);
-                current_media?.StarTimer();
+                current_media?.StartTimer();
                 if (current_media.IsLive != true)
                 {
                     if (current_media.CurrentProgress != null && !current_media.FinishedPlayback)
@@ -58,7 +58,7 @@ namespace RadioApp.Forms.Portable
                 // false makes this timer run once.
                 Device.StartTimer(TimeSpan.FromSeconds(5), () =>
                 {
-                    Device.BeginInvokeOnMainThread(RadioApp.GenericService.ShowInterstialAd);
+                    Device.BeginInvokeOnMainThread(RadioApp.GenericService.ShowInterstitialAd);
                     return false;
                 });
                 MessagingCenter.Unsubscribe<SharedInterface.Portable.IMediaPlayer>(this, AppMessages.MESSAGE_PLAYER_STARTED);
