@@ -6,7 +6,7 @@ public class StationInfo
         public string phone { get; set; }
         public string email { get; set; }
         public string analytics { get; set; }
-        public Images2 images { get; set; }
+        public StationImages images { get; set; }
         public bool downloadsDisabled { get; set; }
         /// <summary>
         /// The hash uses only id, so id must be set before hashing, or this throws.

@@ -23,13 +23,13 @@ namespace RadioApp.Forms.Portable
 		static async Task UpsertMediaItemsDBInternal (IEnumerable<MediaItem> insert, IEnumerable<MediaItem> update)
 		{
 			var conn = await GetConnection ();
-			int failCount = 0;
+			int rowsAffected = 0;
 			if (conn != null) {
 				if (insert != null) {
-					foreach (var ii in insert) {
-						// The sum of rows affected is collected in failCount but never read or
+					foreach (var item in insert) {
+						// The sum of rows affected is collected in rowsAffected but never read or
 						// returned.
-						failCount += await conn.InsertOrReplaceAsync (ii);
+						rowsAffected += await conn.InsertOrReplaceAsync (item);
 					}
 				}
 				if (update != null) {

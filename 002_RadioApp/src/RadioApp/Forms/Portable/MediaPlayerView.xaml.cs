@@ -133,7 +133,7 @@ namespace RadioApp.Forms.Portable
 
         void playClicked(object sender, EventArgs e)
         {
-            if (RadioApp.CurrentMedia != null && RadioApp.CurrentMedia != null)
+            if (RadioApp.CurrentMedia != null)
             {
                 RadioApp.CurrentMedia.IsSeekable = true;
 

@@ -18,9 +18,9 @@ namespace RadioApp.Forms.Portable.ViewModels
 		/// The type passed here is later handed to PurchaseAsync, so a subscription must keep
 		/// ItemType.Subscription.
 		/// </summary>
-		public ShoppingProductItem (InAppBillingProduct purchase, ItemType type) : base (type)
+		public ShoppingProductItem (InAppBillingProduct product, ItemType type) : base (type)
 		{
-			Product = purchase;
+			Product = product;
 			ImageUrl = "cart.png";
 		}
 		public string Title {

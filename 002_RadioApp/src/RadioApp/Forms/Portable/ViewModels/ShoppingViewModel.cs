@@ -163,7 +163,7 @@ namespace RadioApp.Forms.Portable.ViewModels
 					if (success) {
 
 						var result = await CrossInAppBilling.Current.GetProductInfoAsync (ItemType.InAppPurchase, RadioApp.CurrentAppInfo.ProductIds.ToArray());
-						var resultD = await CrossInAppBilling.Current.GetProductInfoAsync (ItemType.Subscription, RadioApp.CurrentAppInfo.ProductIds.ToArray());
+						var subscriptionResult = await CrossInAppBilling.Current.GetProductInfoAsync (ItemType.Subscription, RadioApp.CurrentAppInfo.ProductIds.ToArray());
 
 						if (result != null) {
 							foreach (InAppBillingProduct p in result) {
@@ -171,8 +171,8 @@ namespace RadioApp.Forms.Portable.ViewModels
 
 							}
 						}
-						if (resultD != null) {
-							foreach (InAppBillingProduct p in resultD) {
+						if (subscriptionResult != null) {
+							foreach (InAppBillingProduct p in subscriptionResult) {
 								items.Add (new ShoppingProductItem (p, ItemType.Subscription));
 
 							}
@@ -232,28 +232,28 @@ namespace RadioApp.Forms.Portable.ViewModels
 					if (success) {
 						
 						var result = await CrossInAppBilling.Current.GetPurchasesAsync (ItemType.InAppPurchase);
-						var resultC = await CrossInAppBilling.Current.GetPurchasesAsync (ItemType.Subscription);
+						var subscriptionResult = await CrossInAppBilling.Current.GetPurchasesAsync (ItemType.Subscription);
 						if (result != null) {
 							
 							foreach (InAppBillingPurchase p in result) {
 								// This throws if a product item holds a null Product, because the
 								// null check comes only after the lookup.
-								var itemD = ProductsContent.Where<ShoppingProductItem> (pp => pp.Product.ProductId.Equals (p.ProductId)).FirstOrDefault<ShoppingProductItem> ();
+								var productItem = ProductsContent.Where (pp => pp.Product.ProductId.Equals (p.ProductId)).FirstOrDefault ();
                                       
-								if (itemD != null && itemD.Product != null) {
-									items.Add (new ShoppingPurchaseItem (p, itemD.Product, ItemType.InAppPurchase));
+								if (productItem != null && productItem.Product != null) {
+									items.Add (new ShoppingPurchaseItem (p, productItem.Product, ItemType.InAppPurchase));
 									updateAdStatus (p);
 								}
 
 							}
 						}
 
-						if (resultC != null) {
-							foreach (InAppBillingPurchase p in resultC) {
-								var itemD = ProductsContent.Where<ShoppingProductItem> (pp => pp.Product.ProductId.Equals (p.ProductId)).FirstOrDefault<ShoppingProductItem> ();
+						if (subscriptionResult != null) {
+							foreach (InAppBillingPurchase p in subscriptionResult) {
+								var productItem = ProductsContent.Where (pp => pp.Product.ProductId.Equals (p.ProductId)).FirstOrDefault ();
                                      
-								if (itemD != null && itemD.Product != null) {
-									items.Add (new ShoppingPurchaseItem (p, itemD.Product, ItemType.Subscription));
+								if (productItem != null && productItem.Product != null) {
+									items.Add (new ShoppingPurchaseItem (p, productItem.Product, ItemType.Subscription));
 									updateAdStatus (p);
 								}
 

@@ -1,7 +1,7 @@
 /// <summary>
 /// Logo and background image strings for one StationInfo.
 /// </summary>
-public class Images2
+public class StationImages
     {
         public string logo { get; set; }
         public string background { get; set; }
